@@ -6,13 +6,13 @@ using System.Windows.Data;
 namespace LorneDex.Windows.UI
 {
 	/// <summary>
-	/// Meters gives the metre label. Any other value, including null, gives the feet label.
+	/// Meter gives the metre label. Any other value, including null, gives the feet label.
 	/// </summary>
 	public class UnitStringConverter : IValueConverter
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			if (value is UnitTypes && (UnitTypes)value == UnitTypes.Meters)
+			if (value is UnitTypes && (UnitTypes)value == UnitTypes.Meter)
 			{
 				return "Height (m)";
 			}

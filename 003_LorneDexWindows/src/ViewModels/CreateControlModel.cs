@@ -26,10 +26,10 @@ namespace LorneDex.Windows.ViewModels
 			}
 			this.Units = new List<UnitTypes>
 			{
-				UnitTypes.Inches,
-				UnitTypes.Meters
+				UnitTypes.Feet,
+				UnitTypes.Meter
 			};
-            // Inches is the default unit, because it is the first list item.
+            // Feet is the default unit, because it is the first list item.
             this.SelectedUnit = this.Units[0];
 		}
 

@@ -17,8 +17,8 @@ namespace LorneDex.Windows.ViewModels
 		{
 			this.Units = new List<UnitTypes>
 			{
-				UnitTypes.Inches,
-				UnitTypes.Meters
+				UnitTypes.Feet,
+				UnitTypes.Meter
 			};
             this.SelectedUnit = this.Units[0];
 		}

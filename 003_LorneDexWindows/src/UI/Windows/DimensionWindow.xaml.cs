@@ -12,7 +12,7 @@ namespace LorneDex.Windows.UI.Windows
         public DimensionWindow()
         {
             InitializeComponent();
-            // Each window gets its own model, with defaults of Inches and active-view scope.
+            // Each window gets its own model, with defaults of Feet and active-view scope.
             this.DataContext = new DimesionWindowModel();
         }
     }
