@@ -160,6 +160,10 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    public class ElementSet
+    {
+    }
+
     public class Location
     {
     }

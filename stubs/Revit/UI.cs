@@ -349,10 +349,6 @@ namespace Autodesk.Revit.UI
         Result OnShutdown(UIControlledApplication application);
     }
 
-    public class ElementSet
-    {
-    }
-
     public class ExternalCommandData
     {
         public ExternalCommandData(UIApplication application)

@@ -54,10 +54,9 @@ namespace LorneDex.Tools.ExternalCommands
                     PatternInfo patternInfo = null;
                     if (filledRegions.Any(p => p.BmaId == familyInstance.Id.IntegerValue))
                     {
-                        // Only the region whose family-and-type parameter reads "1" is compared.
-                        // If none matches, patternInfo stays null and the next line throws into
-                        // the catch.
-                        patternInfo = filledRegions.FirstOrDefault(p => p.BmaId == familyInstance.Id.IntegerValue && p.Region.get_Parameter(BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM).AsString() == "1");
+                        // Only the region whose mark reads "1" is compared. If none matches,
+                        // patternInfo stays null and the next line throws into the catch.
+                        patternInfo = filledRegions.FirstOrDefault(p => p.BmaId == familyInstance.Id.IntegerValue && p.Region.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString() == "1");
                     }
                     FilledRegion filled_region_pattern = patternInfo.Region;
 

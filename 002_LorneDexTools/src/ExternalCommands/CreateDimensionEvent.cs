@@ -229,9 +229,11 @@ namespace LorneDex.Tools.ExternalCommands
             ElementId dimId = regionIds.FirstOrDefault(ed => elementHasDimenstion.Contains(ed));
             if (dimId != null)
             {
-                var element = doc.Document.GetElement(dimId);
+                // The unit is read from the dimension that references that helper line.
+                var element = new FilteredElementCollector(doc.Document).OfClass(typeof(Dimension)).Cast<Dimension>()
+                    .First(d => d.References.Cast<Reference>().Any(r => r.ElementId == dimId));
                 // Any annotation whose name is not the meter style is read as feet.
-                return element.Name == MeterAnnotation ? UnitTypes.Meters : UnitTypes.Feet;
+                return element.Name == MeterAnnotation ? UnitTypes.Meter : UnitTypes.Feet;
             }
 
             //this means that the ids of the bma don't have any dimension

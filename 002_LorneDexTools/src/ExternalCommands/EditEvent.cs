@@ -71,9 +71,9 @@ namespace LorneDex.Tools.ExternalCommands
                         PatternInfo patternInfo = null;
                         if (filledRegions.Any(p => p.GroupId == groupId.IntegerValue))
                         {
-                            patternInfo = filledRegions.FirstOrDefault(p => p.GroupId == groupId.IntegerValue && p.Region.get_Parameter(BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM).AsString() == "1");
+                            patternInfo = filledRegions.FirstOrDefault(p => p.GroupId == groupId.IntegerValue && p.Region.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString() == "1");
                         }
-                        // A group without a region reading "1" also ends the loop.
+                        // A group without a region marked "1" also ends the loop.
                         if (patternInfo == null)
                         {
                             break;
@@ -122,7 +122,7 @@ namespace LorneDex.Tools.ExternalCommands
 
                         foreach (var region in regions)
                         {
-                            string numberValue = region.Region.get_Parameter(BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM).AsString();
+                            string numberValue = region.Region.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
                             if (beams.Contains(numberValue))
                             {
                                 toggleBeamEvent.Execute(doc, region.Region);
