@@ -135,9 +135,9 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// Whether deleting the element with that id deletes this one too.
+        /// Whether deleting the element with that id deletes this one too: its type or its group.
         /// </summary>
-        internal virtual bool DependsOn(ElementId id) => TypeId == id;
+        internal virtual bool DependsOn(ElementId id) => TypeId == id || GroupId == id;
 
         internal virtual void Move(Transform transform)
         {
@@ -306,6 +306,7 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> UngroupMembers()
         {
             ICollection<ElementId> members = GetMemberIds();
+            SetMembersGroup(ElementId.InvalidElementId);
             Document.Delete(Id);
             return members;
         }
@@ -391,7 +392,7 @@ namespace Autodesk.Revit.DB
         public DimensionType DimensionType => (DimensionType)Document.GetElement(TypeId);
         public override string Name => DimensionType.Name;
 
-        internal override bool DependsOn(ElementId id) => TypeId == id || References.Cast<Reference>().Any(r => r.ElementId == id);
+        internal override bool DependsOn(ElementId id) => base.DependsOn(id) || References.Cast<Reference>().Any(r => r.ElementId == id);
     }
 
     public enum TagOrientation
@@ -409,7 +410,7 @@ namespace Autodesk.Revit.DB
             bool addLeader, TagOrientation tagOrientation, XYZ point) =>
             document.Add(new IndependentTag { TypeId = symbolId, OwnerViewId = ownerDBViewId, TaggedLocalElementId = referenceToTag.ElementId, TagHeadPosition = point });
 
-        internal override bool DependsOn(ElementId id) => TypeId == id || TaggedLocalElementId == id;
+        internal override bool DependsOn(ElementId id) => base.DependsOn(id) || TaggedLocalElementId == id;
 
         internal override void Move(Transform transform) => TagHeadPosition = transform.OfPoint(TagHeadPosition);
     }

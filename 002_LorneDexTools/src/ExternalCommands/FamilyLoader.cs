@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
+using LorneDex.Windows.Helpers;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 
 namespace LorneDex.Tools.ExternalCommands
 {
@@ -37,7 +37,7 @@ namespace LorneDex.Tools.ExternalCommands
                 {
                     if (symbols.Count == 0)
                     {
-                        string familyFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), familyName + ".rfa");
+                        string familyFile = Path.Combine(GenericHelper.GetAssemblyDirectory(), familyName + ".rfa");
                         // Leaving without a commit rolls the transaction back.
                         if (!doc.LoadFamily(familyFile, out Family family))
                         {
