@@ -170,9 +170,6 @@ namespace Autodesk.Revit.DB
             _name = name;
         }
 
-        public string GetName() => _name;
-        public TransactionStatus GetStatus() => _status;
-
         public TransactionStatus Start(string name)
         {
             _name = name;
@@ -249,11 +246,7 @@ namespace Autodesk.Revit.DB
         public TransactionGroup(Document document, string name)
         {
             _document = document;
-            Name = name;
         }
-
-        public string Name { get; }
-        public TransactionStatus GetStatus() => _status;
 
         public TransactionStatus Start()
         {
@@ -381,7 +374,6 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<Element> ToElements() => _elements.ToList();
-        public ICollection<ElementId> ToElementIds() => _elements.Select(e => e.Id).ToList();
         public IEnumerator<Element> GetEnumerator() => _elements.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -51,7 +51,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Reference> _references = new List<Reference>();
 
         public int Size => _references.Count;
-        public Reference get_Item(int index) => _references[index];
         public void Append(Reference reference) => _references.Add(reference);
         public IEnumerator GetEnumerator() => _references.GetEnumerator();
     }
@@ -72,9 +71,7 @@ namespace Autodesk.Revit.DB
 
         internal object Value { get; set; }
 
-        public bool HasValue => Value != null;
         public string AsString() => Value as string;
-        public double AsDouble() => Value is double value ? value : 0;
 
         public bool Set(string value) => SetValue(value);
         public bool Set(double value) => SetValue(value);
@@ -361,7 +358,6 @@ namespace Autodesk.Revit.DB
     {
         public bool UseDefault { get; set; } = true;
         public ForgeTypeId GetUnitTypeId() => UnitTypeId;
-        public ForgeTypeId GetSymbolTypeId() => SymbolTypeId;
         public void SetUnitTypeId(ForgeTypeId unitTypeId) => UnitTypeId = unitTypeId;
         public void SetSymbolTypeId(ForgeTypeId symbolTypeId) => SymbolTypeId = symbolTypeId;
 

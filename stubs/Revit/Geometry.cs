@@ -129,7 +129,6 @@ namespace Autodesk.Revit.DB
     public class IntersectionResult
     {
         public XYZ XYZPoint { get; internal set; }
-        public double Parameter { get; internal set; }
         public double Distance { get; internal set; }
     }
 
@@ -138,8 +137,6 @@ namespace Autodesk.Revit.DB
         private readonly List<IntersectionResult> _items = new List<IntersectionResult>();
 
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
-        public IntersectionResult get_Item(int index) => _items[index];
         public void Append(IntersectionResult item) => _items.Add(item);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
@@ -365,8 +362,6 @@ namespace Autodesk.Revit.DB
         public XYZ Center { get; }
         public double Radius { get; }
         public XYZ Normal => _xDir.CrossProduct(_yDir);
-        public XYZ XDirection => _xDir;
-        public XYZ YDirection => _yDir;
         public override bool IsBound => true;
         public override double Length => Radius * _endAngle;
 

@@ -449,16 +449,19 @@ namespace Autodesk.Revit.UI
 
     public class DockablePane
     {
-        private bool _shown;
-
         internal DockablePane(string title)
         {
             Title = title;
         }
 
         public string Title { get; }
-        public bool IsShown() => _shown;
-        public void Show() => _shown = true;
+
+        /// <summary>
+        /// There is no window to show the pane in.
+        /// </summary>
+        public void Show()
+        {
+        }
     }
 }
 
