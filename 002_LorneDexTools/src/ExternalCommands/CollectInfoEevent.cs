@@ -72,9 +72,9 @@ namespace LorneDex.Tools.ExternalCommands
                     double length1 = line_pattern.Length;
                     // Height follows linearly from the edge ratio at 6 per unit of ratio. For
                     // example, input 15, pattern 10 and size RefHeight 8 give 15/10*6 - 6 + 8 =
-                    // 11, which the int cast truncates.
+                    // 11, rounded to the nearest whole height.
                     double heightt = (length / length1 * 6) - 6 + SelectionInfo.SelectedSize.RefHeight;
-                    RefHeight = (int)heightt;
+                    RefHeight = (int)Math.Round(heightt);
 
 
                     // AngleTo is unsigned (0..π), so the sign is found by a trial rotation below.

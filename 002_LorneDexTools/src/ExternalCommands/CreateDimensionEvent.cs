@@ -143,7 +143,7 @@ namespace LorneDex.Tools.ExternalCommands
                     var minPoint = pts.First(x => x.X == minX);
                     // The first endpoint with the greatest Y marks the top of the outline, and the
                     // top edge is searched from there.
-                    var maxPoint1 = pts.First(x => x.Y == maxY);
+                    var maxPoint1 = pts.First(x => Util.IsEqual(x.Y, maxY));
 
                     Curve topLine = this.GetDimensionOnX(cornerLines, maxPoint1);
                     Curve rightilne = null;

@@ -325,10 +325,10 @@ namespace LorneDex.Tools.ExternalCommands
                 List<CurveLoop> regionLoop = new List<CurveLoop>();
                 CurveLoop loop = new CurveLoop();
                 // The two rectangle hits are compared to tell whether they lie on the same
-                // rectangle edge (Overlap) or on edges that meet at a corner (Subset).
+                // rectangle edge (Equal) or on edges that meet at a corner (Overlap).
                 SetComparisonResult result = intersection3.Item2.Intersect(intersection4.Item2, out results);
 
-                if (result == SetComparisonResult.Overlap)
+                if (result == SetComparisonResult.Equal)
                 {
                     Line firstLine = Line.CreateBound(
                         intersection1.Item1,
@@ -355,7 +355,7 @@ namespace LorneDex.Tools.ExternalCommands
                     loop.Append(thirdLine);
                     loop.Append(lastArc);
                 }
-                else if (result == SetComparisonResult.Subset)
+                else if (result == SetComparisonResult.Overlap)
                 {
                     // For two edges that meet, the shared corner is taken as the last reported
                     // intersection, and the loop bends through it.

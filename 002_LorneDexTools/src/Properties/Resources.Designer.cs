@@ -48,62 +48,62 @@ namespace LorneDex.Tools.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Makes a System.Drawing.Bitmap from a localized resource of type System.Byte[].
         /// </summary>
         internal static global::System.Drawing.Bitmap icon16x10 {
             get {
                 object obj = ResourceManager.GetObject("icon16x10", resourceCulture);
-                return ((global::System.Drawing.Bitmap)(obj));
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
             }
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Makes a System.Drawing.Bitmap from a localized resource of type System.Byte[].
         /// </summary>
         internal static global::System.Drawing.Bitmap icon32x19 {
             get {
                 object obj = ResourceManager.GetObject("icon32x19", resourceCulture);
-                return ((global::System.Drawing.Bitmap)(obj));
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
             }
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Makes a System.Drawing.Bitmap from a localized resource of type System.Byte[].
         /// </summary>
         internal static global::System.Drawing.Bitmap dimension_16x16 {
             get {
                 object obj = ResourceManager.GetObject("dimension_16x16", resourceCulture);
-                return ((global::System.Drawing.Bitmap)(obj));
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
             }
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Makes a System.Drawing.Bitmap from a localized resource of type System.Byte[].
         /// </summary>
         internal static global::System.Drawing.Bitmap dimension_32x32 {
             get {
                 object obj = ResourceManager.GetObject("dimension_32x32", resourceCulture);
-                return ((global::System.Drawing.Bitmap)(obj));
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
             }
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Makes a System.Drawing.Bitmap from a localized resource of type System.Byte[].
         /// </summary>
         internal static global::System.Drawing.Bitmap edit_32x16 {
             get {
                 object obj = ResourceManager.GetObject("edit_32x16", resourceCulture);
-                return ((global::System.Drawing.Bitmap)(obj));
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
             }
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Makes a System.Drawing.Bitmap from a localized resource of type System.Byte[].
         /// </summary>
         internal static global::System.Drawing.Bitmap edit_16x8 {
             get {
                 object obj = ResourceManager.GetObject("edit_16x8", resourceCulture);
-                return ((global::System.Drawing.Bitmap)(obj));
+                return new global::System.Drawing.Bitmap(new global::System.IO.MemoryStream((byte[])(obj)));
             }
         }
     }
