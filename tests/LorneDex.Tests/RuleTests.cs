@@ -12,14 +12,14 @@ namespace LorneDex.Tests
     public class RuleTests
     {
         [Fact]
-        public void PatternScalesBySixthsOfHeightToTwoDecimalsOnACopy()
+        public void PatternScalesBySixthsOfHeightOnACopy()
         {
             var size = new SizeInfo { RefHeight = 9, CoverageX = 1.234, CoverageY = 0, Beams = new List<IBeamConfig>() };
 
             ISizeInfo scaled = size.ScalePattern(12);
 
             Assert.Equal(1.5, size.GetScalerValue(12));
-            Assert.Equal(1.85, scaled.CoverageX);
+            Assert.Equal(1.234 * 1.5, scaled.CoverageX);
             Assert.Equal(0, scaled.CoverageY);
             Assert.Equal(1.234, size.CoverageX);
         }

@@ -65,14 +65,14 @@ namespace LorneDex.Tools.ExternalCommands
 
         public static double ScaleValue(this double value, double scaler)
         {
-            // Zero stays zero, and every other result is rounded to two decimals, so 1.234×1.5 =
-            // 1.851 becomes 1.85.
+            // Zero stays zero, and every other result is left unrounded, so 1.234×1.5 = 1.851 and
+            // pieces that share a corner or a chord end still meet.
             if (value == 0)
             {
                 return value;
             }
             double scaledValue = value * scaler;
-            return Math.Round(scaledValue, 2);
+            return scaledValue;
         }
     }
 }
