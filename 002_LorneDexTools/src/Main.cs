@@ -90,13 +90,13 @@ namespace LorneDex.Tools
 
             var btnEdit = RibbonBuilder.AddPushButton(beamControlPanel, "ClearEdit", "Edit Pattern", typeof(Commands.EditCommand), path);
             btnEdit.Image = Imaging.CreateBitmapSourceFromHBitmap(
-                        Resources.edit_32x16.GetHbitmap(),
+                        Resources.edit_16x8.GetHbitmap(),
                         IntPtr.Zero,
                         System.Windows.Int32Rect.Empty,
                         BitmapSizeOptions.FromEmptyOptions());
 
             btnEdit.LargeImage = Imaging.CreateBitmapSourceFromHBitmap(
-                        Resources.edit_16x8.GetHbitmap(),
+                        Resources.edit_32x16.GetHbitmap(),
                         IntPtr.Zero,
                         System.Windows.Int32Rect.Empty,
                         BitmapSizeOptions.FromEmptyOptions());

@@ -108,7 +108,11 @@ namespace Autodesk.Revit.DB
 
         internal ElementId TypeId { get; set; } = ElementId.InvalidElementId;
 
-        public ElementId GetTypeId() => TypeId;
+        /// <summary>
+        /// The object of a deleted element is no longer valid.
+        /// </summary>
+        public ElementId GetTypeId() =>
+            Document.GetElement(Id) == this ? TypeId : throw new Exceptions.InvalidObjectException("The referenced object is not valid.");
 
         public ElementId ChangeTypeId(ElementId typeId)
         {

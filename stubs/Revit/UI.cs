@@ -38,6 +38,13 @@ namespace Autodesk.Revit.Exceptions
         }
     }
 
+    public class InvalidObjectException : InvalidOperationException
+    {
+        public InvalidObjectException(string message) : base(message)
+        {
+        }
+    }
+
     public class ArgumentException : System.ArgumentException
     {
         public ArgumentException(string message) : base(message)

@@ -40,6 +40,20 @@ namespace LorneDex.Tests
         }
 
         [Fact]
+        public void DimensionsSpanATopAndSideEdgeThatHaveNoCollinearNeighbour()
+        {
+            CurveLoop rectangle = Drawing.Loop(new XYZ(-10, -6, 0), new XYZ(10, -6, 0), new XYZ(10, 6, 0), new XYZ(-10, 6, 0));
+            FamilyInstance device = Drawing.PlaceDevice(_uiDoc, XYZ.Zero, new List<CurveLoop> { rectangle });
+            var dimensionEvent = new CreateDimensionEvent(Doc) { UnitType = UnitTypes.Feet };
+
+            dimensionEvent.Execute(_uiDoc, new List<FamilyInstance> { device }, PatternInfo.CollectRegions(Doc));
+
+            var helpers = new FilteredElementCollector(Doc).OfClass(typeof(Dimension)).Cast<Dimension>()
+                .Select(d => ((DetailCurve)Doc.GetElement(d.References.Cast<Reference>().First().ElementId)).GeometryCurve).ToList();
+            Assert.Equal(new[] { 12.0, 20.0 }, helpers.Select(h => h.Length).OrderBy(l => l));
+        }
+
+        [Fact]
         public void ToggledBeamIsOffAndStillLinkedToItsDevice()
         {
             FamilyInstance device = Drawing.PlaceDevice(_uiDoc, XYZ.Zero, 10);

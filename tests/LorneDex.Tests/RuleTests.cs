@@ -35,6 +35,16 @@ namespace LorneDex.Tests
         }
 
         [Fact]
+        public void ParallelLinesOfOneDirectionCompareByTheirOffset()
+        {
+            Line through = Line.CreateBound(XYZ.Zero, new XYZ(1, 1, 0));
+            Line below = Line.CreateBound(new XYZ(1, 0, 0), new XYZ(2, 1, 0));
+
+            Assert.Equal(1, Util.Compare(through, below));
+            Assert.Equal(-1, Util.Compare(below, through));
+        }
+
+        [Fact]
         public void IsPerpendicularNeedsLengthAndADotBelowTheTolerance()
         {
             Assert.True(Util.IsPerpendicular(XYZ.BasisX, new XYZ(Util._eps / 2, 1, 0)));

@@ -117,7 +117,7 @@ namespace LorneDex.Tools.ExternalCommands
                                 {
                                     // An edge already taken from an earlier shape is not added
                                     // again, so shared edges count once.
-                                    if (!cornerLines.Contains(curve))
+                                    if (!cornerLines.Any(c => c.Intersect(curve) == SetComparisonResult.Equal))
                                     {
                                         cornerLines.Add(curve);
                                         filteredCurve.Add(curve);
@@ -171,7 +171,7 @@ namespace LorneDex.Tools.ExternalCommands
                     // Collinear edges chained to the top and side edges are collected so each
                     // annotation spans the full length and not a single segment.
                     var sequenceLine1 = GetLastSequence(cornerLines, topLine);
-                    var sequenceLine2 = GetLastSequence(cornerLines, rightilne);
+                    var sequenceLine2 = rightilne == null ? null : GetLastSequence(cornerLines, rightilne);
 
                     using (Transaction txRun = new Transaction(doc))
                     {
@@ -184,17 +184,23 @@ namespace LorneDex.Tools.ExternalCommands
                         txRun.Start("Edit beam");
                         View view = (View)doc.GetElement(bma.OwnerViewId);
                         var top = CreateDimension(doc, view, topLine, sequenceLine1.Last());
-                        var right = CreateDimension(doc, view, rightilne, sequenceLine2.Last());
+                        // With no side edge, only the top gets an annotation.
+                        var right = rightilne == null ? null : CreateDimension(doc, view, rightilne, sequenceLine2.Last());
 
                         Group regionGroup = (Group)doc.GetElement(regions[0].GroupId);
+                        // The type id is read first, because ungrouping deletes the group.
+                        ElementId groupTypeId = regionGroup.GetTypeId();
                         // The shapes' group is broken up and rebuilt with the two helper lines
                         // added, so the annotations move together with the shapes.
                         List<ElementId> ids = regionGroup.UngroupMembers().ToList();
                         // Deleting the old group type stops an empty, unused type from being left
                         // behind.
-                        doc.Delete(regionGroup.GetTypeId());
+                        doc.Delete(groupTypeId);
                         ids.Add(top.Id);
-                        ids.Add(right.Id);
+                        if (right != null)
+                        {
+                            ids.Add(right.Id);
+                        }
                         doc.Create.NewGroup(ids);
                         txRun.Commit();
                     }
@@ -375,11 +381,12 @@ namespace LorneDex.Tools.ExternalCommands
                     sPoint = pt2;
                 }
             }
-            dist1 = pt1.DistanceTo(pt3);
-            dist2 = pt1.DistanceTo(pt4);
+            dist1 = sPoint.DistanceTo(pt3);
+            dist2 = sPoint.DistanceTo(pt4);
 
             XYZ ePoint;
-            // In the same way, the end of line2 farther from line1 becomes the end point.
+            // The end of line2 farther from that start becomes the end point, so a line merged
+            // with itself keeps its own two ends.
             if (dist1 > dist2)
             {
                 ePoint = pt3;

@@ -21,7 +21,9 @@ namespace LorneDex.Tools.ExternalCommands
             Document doc = ActiveUIDocument.Document;
             View view = ActiveUIDocument.ActiveGraphicalView;
 
-            List<IBeamConfig> beams = sizeInfo.Beams;
+            // Only beams with a positive Order make the pattern, in ascending Order, as the rays
+            // and the wedges between them go.
+            List<IBeamConfig> beams = sizeInfo.Beams.Where(b => b.Order > 0).OrderBy(b => b.Order).ToList();
             // The radius is the rectangle's diagonal rounded up, so every ray reaches past the
             // coverage rectangle and meets its boundary.
             double radius = Math.Ceiling(Math.Sqrt(sizeInfo.CoverageX * sizeInfo.CoverageX + sizeInfo.CoverageY * sizeInfo.CoverageY));
@@ -112,6 +114,24 @@ namespace LorneDex.Tools.ExternalCommands
                     part.Append(startToEndLine);
                     part.Append(endIntersectionLine);
                 }
+                // The rays hit opposite sides, so the wedge, which turns clockwise from its first
+                // ray, goes round the end of the first side on that turn and the corner beside it.
+                else if (result == SetComparisonResult.Disjoint)
+                {
+                    Curve firstSide = startPointAndCurveOfCurrentDetailCurve.Item2;
+                    XYZ firstCorner = firstSide.GetEndPoint(0);
+                    if ((startPointAndCurveOfCurrentDetailCurve.Item1 - centerPoint).CrossProduct(firstCorner - centerPoint).Z > 0)
+                    {
+                        firstCorner = firstSide.GetEndPoint(1);
+                    }
+                    XYZ secondCorner = startPointAndCurveOfNextDetailCurve.Item2.Project(firstCorner).XYZPoint;
+
+                    part.Append(Line.CreateBound(centerPoint, startPointAndCurveOfCurrentDetailCurve.Item1));
+                    part.Append(Line.CreateBound(startPointAndCurveOfCurrentDetailCurve.Item1, firstCorner));
+                    part.Append(Line.CreateBound(firstCorner, secondCorner));
+                    part.Append(Line.CreateBound(secondCorner, startPointAndCurveOfNextDetailCurve.Item1));
+                    part.Append(Line.CreateBound(startPointAndCurveOfNextDetailCurve.Item1, centerPoint));
+                }
                 else if (result != SetComparisonResult.Subset)
                 {
                     XYZ middle = null;
@@ -132,8 +152,7 @@ namespace LorneDex.Tools.ExternalCommands
                 }
 
                 partPattern.Add(part);
-                // The beam is picked by loop index into the unfiltered, unsorted beams list, not
-                // by the Order used to build the rays.
+                // The beam is picked by loop index into the beams in the Order used for the rays.
                 XYZ tagPosition = beams[count].GetTagPosition(centerPoint);
                 filled.CreateRegion(beams[count], tagPosition, elementId, partPattern);
             }

@@ -87,8 +87,8 @@ namespace LorneDex.Tools.Helpers
 
             if (0 == d)
             {
-                double dx1 = (p2.X * p1.Y - p2.Y * p1.Y) / v.GetLength(),
-                  dx2 = (q2.X * q1.Y - q2.Y * q1.Y) / w.GetLength();
+                double dx1 = (p2.X * p1.Y - p2.Y * p1.X) / v.GetLength(),
+                  dx2 = (q2.X * q1.Y - q2.Y * q1.X) / w.GetLength();
 
                 d = Compare(a: dx1, b: dx2, tolerance: _eps);
 

@@ -9,7 +9,7 @@ namespace LorneDex.Tools.Models
 {
     /// <summary>
     /// Reads the selected pattern group back into pattern, size, height and angle, then raises
-    /// TaskFinished with itself, or with null when no pattern is found.
+    /// TaskFinished with itself, or with null when nothing is selected or no pattern is found.
     /// </summary>
     public class SelectionInfo : ISelectionInfo, ITaskArgs
     {
@@ -25,7 +25,6 @@ namespace LorneDex.Tools.Models
         public void Execute(List<IPattern> Patterns)
         {
             ICollection<ElementId> ids = ConstantMembers.ActiveDocument.Selection.GetElementIds().ToList();
-            // With an empty selection nothing happens and TaskFinished is never raised.
             if (ids.Count() > 0)
             {
                 Document doc = ConstantMembers.ActiveDocument.Document;
@@ -83,6 +82,8 @@ namespace LorneDex.Tools.Models
                         TaskCompleted(null);
                 }
             }
+            else
+                TaskCompleted(null);
         }
 
         public void TaskCompleted(ITaskArgs args)

@@ -39,7 +39,8 @@ namespace LorneDex.Windows.Factory
 
         public void Parse()
         {
-            var reader = File.OpenText(this._fileName);
+            // Disposed when Parse returns or throws.
+            using var reader = File.OpenText(this._fileName);
 
             // Markers must match a whole line exactly, ignoring case only. StartLine and EndLine
             // must both be set.
@@ -88,7 +89,6 @@ namespace LorneDex.Windows.Factory
             {
                 this._table.EndLoadData();
             }
-            reader.Dispose();
         }
     }
 }
