@@ -12,9 +12,9 @@ namespace LorneDex.Common.Interfaces
         string Name { get; set; }
         int SizeReference { get; set; }
         /// <summary>
-        /// BeamCout is a separate value from Beams and is not tied to Beams.Count here.
+        /// BeamCount is a separate value from Beams and is not tied to Beams.Count here.
         /// </summary>
-        int BeamCout { get; set; }
+        int BeamCount { get; set; }
         int RefHeight { get; set; }
         double CoverageX { get; set; }
         double CoverageY { get; set; }

@@ -33,7 +33,7 @@ namespace LorneDex.Tools.ExternalCommands
         #region Public Methods
 
         /// <summary>
-        /// Defaults to true; CollectInfoEevent turns it off for its throwaway instance.
+        /// Defaults to true; CollectInfoEvent turns it off for its throwaway instance.
         /// </summary>
         public bool TagBeams { get; set; } = true;
         public override void Execute(Autodesk.Revit.UI.UIApplication app)
@@ -126,7 +126,7 @@ namespace LorneDex.Tools.ExternalCommands
                     }
                     else
                     {
-                        HalfPatternForming basePattern = new HalfPatternForming() { ActiveUIDocument = uiDoc, CenterPoint = point, TagBeams = TagBeams };
+                        HalfPatternFormer basePattern = new HalfPatternFormer() { ActiveUIDocument = uiDoc, CenterPoint = point, TagBeams = TagBeams };
                         basePattern.CreateBeamPatterns(selectedsize, familyInstance.Id.IntegerValue, RotationAngle);
                     }
 

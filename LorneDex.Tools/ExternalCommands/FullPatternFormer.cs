@@ -27,7 +27,7 @@ namespace LorneDex.Tools.ExternalCommands
             // The radius is the rectangle's diagonal rounded up, so every ray reaches past the
             // coverage rectangle and meets its boundary.
             double radius = Math.Ceiling(Math.Sqrt(sizeInfo.CoverageX * sizeInfo.CoverageX + sizeInfo.CoverageY * sizeInfo.CoverageY));
-            RectangleProfile rectangleProfile = RectangleProfile.CreatProfileForFullPattern(doc, view, centerPoint, sizeInfo);
+            RectangleProfile rectangleProfile = RectangleProfile.CreateProfileForFullPattern(doc, view, centerPoint, sizeInfo);
             List<Line> circleLines = new List<Line>();
             List<DetailCurve> circleDetailCurves = new List<DetailCurve>();
             var circlePoints = GetCirclePoints(centerPoint, radius, beams);

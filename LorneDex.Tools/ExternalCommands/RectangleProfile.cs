@@ -16,7 +16,7 @@ namespace LorneDex.Tools.ExternalCommands
         /// <summary>
         /// The rectangle centred on the device.
         /// </summary>
-        public static RectangleProfile CreatProfileForFullPattern(Document doc, View view, XYZ center, ISizeInfo size)
+        public static RectangleProfile CreateProfileForFullPattern(Document doc, View view, XYZ center, ISizeInfo size)
         {
             XYZ half = new XYZ(size.CoverageX / 2, size.CoverageY / 2, 0);
             return Create(doc, view, center - half, center + half);
@@ -25,7 +25,7 @@ namespace LorneDex.Tools.ExternalCommands
         /// <summary>
         /// The rectangle standing on the offset line, centred across it.
         /// </summary>
-        public static RectangleProfile CreatProfileForHalfPattern(Document doc, View view, XYZ offsetPoint, ISizeInfo size)
+        public static RectangleProfile CreateProfileForHalfPattern(Document doc, View view, XYZ offsetPoint, ISizeInfo size)
         {
             return Create(doc, view, offsetPoint - new XYZ(size.CoverageX / 2, 0, 0), offsetPoint + new XYZ(size.CoverageX / 2, size.CoverageY, 0));
         }

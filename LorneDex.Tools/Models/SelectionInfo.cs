@@ -20,7 +20,7 @@ namespace LorneDex.Tools.Models
         public int RefHeight { get; set; }
         public int RotationAngle { get; set; }
 
-        private CollectInfoEevent _externalEvent;
+        private CollectInfoEvent _externalEvent;
 
         public void Execute(List<IPattern> Patterns)
         {
@@ -59,7 +59,7 @@ namespace LorneDex.Tools.Models
                         SelectedPattern = Patterns.FirstOrDefault(p => p.Name == patternName);
                         SelectedSize = SelectedPattern.Sizes.FirstOrDefault(s => s.Name == sizeName);
 
-                        _externalEvent = new CollectInfoEevent
+                        _externalEvent = new CollectInfoEvent
                         {
                             SelectedPatternInfo = patternInfo,
                             SelectionInfo = new SelectionInfo()

@@ -83,7 +83,7 @@ namespace LorneDex.Windows.Factory
                         Name = row[3].ToString(),
                         SizeReference = row[4].ToInt(),
                         Index = row[5].ToInt(),
-                        BeamCout = row[6].ToInt(),
+                        BeamCount = row[6].ToInt(),
                         RefHeight = row[7].ToInt(),
                         CoverageX = row[8].ToInt(),
                         CoverageY = row[9].ToInt(),

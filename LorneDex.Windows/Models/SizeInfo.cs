@@ -19,7 +19,7 @@ namespace LorneDex.Windows.Models
         public int SizeReference { get; set; }
 
         /// <inheritdoc />
-        public int BeamCout { get; set; }
+        public int BeamCount { get; set; }
 
         /// <inheritdoc />
         public int RefHeight { get; set; }

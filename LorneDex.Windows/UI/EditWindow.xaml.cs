@@ -26,7 +26,7 @@ namespace LorneDex.Windows.UI
         /// </summary>
         private void EditControl_Loaded(object sender, RoutedEventArgs e)
         {
-            editCotrol.Init(this);
+            editControl.Init(this);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace LorneDex.Windows.UI.Windows
         {
             InitializeComponent();
             // Each window gets its own model, with defaults of Feet and active-view scope.
-            this.DataContext = new DimesionWindowModel();
+            this.DataContext = new DimensionWindowModel();
         }
     }
 }

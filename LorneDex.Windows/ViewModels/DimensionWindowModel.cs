@@ -11,9 +11,9 @@ namespace LorneDex.Windows.ViewModels
 	/// View model for the dimension window. Each command resolves a task and reports completion in
 	/// a message box.
 	/// </summary>
-	public class DimesionWindowModel : LorneDex.Common.ViewModels.ViewModelBase
+	public class DimensionWindowModel : LorneDex.Common.ViewModels.ViewModelBase
 	{
-		public DimesionWindowModel()
+		public DimensionWindowModel()
 		{
 			this.Units = new List<UnitTypes>
 			{

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace LorneDex.Tools.ExternalCommands
 {
-    public class HalfPatternForming : BasePatternFormer
+    public class HalfPatternFormer : BasePatternFormer
     {
         public XYZ CenterPoint { get; set; }
 
@@ -48,7 +48,7 @@ namespace LorneDex.Tools.ExternalCommands
             offsetPoint = CenterPoint.Add(new XYZ(0, patternProfile.BeamConfig.RectY2, 0));
 
             //Create Rectangle profile
-            rectProfile = RectangleProfile.CreatProfileForHalfPattern(document, activeView, offsetPoint, sizeInfo);
+            rectProfile = RectangleProfile.CreateProfileForHalfPattern(document, activeView, offsetPoint, sizeInfo);
 
             //Create the middle beams
             List<IBeamConfig> midBeams = beams

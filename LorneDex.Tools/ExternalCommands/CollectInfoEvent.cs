@@ -14,7 +14,7 @@ namespace LorneDex.Tools.ExternalCommands
     /// Measures how a picked pattern differs from a freshly placed one of the selected size, as a
     /// reference height and an angle in degrees. Everything placed while measuring is rolled back.
     /// </summary>
-    public class CollectInfoEevent : ExternalEventInfo
+    public class CollectInfoEvent : ExternalEventInfo
     {
 
         public ISelectionInfo SelectionInfo { get; set; }
