@@ -126,10 +126,10 @@ namespace LorneDex.Tools
                 {
                     // The list entries are already lower case, so ToLower changes nothing for
                     // them.
-                    string nameSpacePath = Path.Combine(activeFolder, library.ToLower());
-                    if (File.Exists(nameSpacePath))
+                    string libraryPath = Path.Combine(activeFolder, library.ToLower());
+                    if (File.Exists(libraryPath))
                     {
-                        Assembly.LoadFrom(nameSpacePath);
+                        Assembly.LoadFrom(libraryPath);
                     }
                 }
             }

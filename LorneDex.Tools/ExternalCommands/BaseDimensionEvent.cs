@@ -47,7 +47,7 @@ namespace LorneDex.Tools.ExternalCommands
 
             var dimensions = collector.ToElements().Cast<Dimension>().ToList();
 
-            var iElementIds = new List<ElementId>();
+            var elementIds = new List<ElementId>();
 
             foreach (var dimension in dimensions)
             {
@@ -61,13 +61,13 @@ namespace LorneDex.Tools.ExternalCommands
                         // are skipped.
                         if (element is DetailCurve && (element as DetailCurve).LineStyle.Name == "<Invisible lines>")
                         {
-                            iElementIds.Add(element.Id);
+                            elementIds.Add(element.Id);
                         }
                     }
                 }
             }
 
-            return iElementIds;
+            return elementIds;
         }
     }
 }

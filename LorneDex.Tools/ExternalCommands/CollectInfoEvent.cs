@@ -73,8 +73,8 @@ namespace LorneDex.Tools.ExternalCommands
                     // Height follows linearly from the edge ratio at 6 per unit of ratio. For
                     // example, input 15, pattern 10 and size RefHeight 8 give 15/10*6 - 6 + 8 =
                     // 11, rounded to the nearest whole height.
-                    double heightt = (length / length1 * 6) - 6 + SelectionInfo.SelectedSize.RefHeight;
-                    RefHeight = (int)Math.Round(heightt);
+                    double height = (length / length1 * 6) - 6 + SelectionInfo.SelectedSize.RefHeight;
+                    RefHeight = (int)Math.Round(height);
 
 
                     // AngleTo is unsigned (0..π), so the sign is found by a trial rotation below.

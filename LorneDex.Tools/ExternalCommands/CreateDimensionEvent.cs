@@ -84,7 +84,7 @@ namespace LorneDex.Tools.ExternalCommands
                 // run through the outer rollback.
                 List<FilledRegion> regions = regDic[bma.Id.IntegerValue].Select(pi => pi.Region).ToList();
                 var pt = (bma.Location as LocationPoint).Point;
-                XYZ maxPoint = null;
+                XYZ insertionPoint = null;
 
                 var regPoints = new Dictionary<FilledRegion, List<Curve>>();
                 var cornerLines = new List<Curve>();
@@ -104,16 +104,16 @@ namespace LorneDex.Tools.ExternalCommands
                             //Skip Arc
                             if (!(curve is Arc))
                             {
-                                if (maxPoint == null)
+                                if (insertionPoint == null)
                                 {
                                     // The reference point is the item's insertion point lifted to
                                     // the plane of the first edge, so the 2D distance test below
                                     // is not thrown off by height.
-                                    maxPoint = new XYZ(pt.X, pt.Y, curve.GetEndPoint(0).Z);
+                                    insertionPoint = new XYZ(pt.X, pt.Y, curve.GetEndPoint(0).Z);
                                 }
                                 // Edges passing through the insertion point are dropped, and the
                                 // rounding to 9 places absorbs floating-point noise.
-                                if (Math.Round(Math.Abs(curve.Distance(maxPoint)), 9) != 0)
+                                if (Math.Round(Math.Abs(curve.Distance(insertionPoint)), 9) != 0)
                                 {
                                     // An edge already taken from an earlier shape is not added
                                     // again, so shared edges count once.
@@ -143,10 +143,10 @@ namespace LorneDex.Tools.ExternalCommands
                     var minPoint = pts.First(x => x.X == minX);
                     // The first endpoint with the greatest Y marks the top of the outline, and the
                     // top edge is searched from there.
-                    var maxPoint1 = pts.First(x => Util.IsEqual(x.Y, maxY));
+                    var topPoint = pts.First(x => Util.IsEqual(x.Y, maxY));
 
-                    Curve topLine = this.GetDimensionOnX(cornerLines, maxPoint1);
-                    Curve rightilne = null;
+                    Curve topLine = this.GetDimensionOnX(cornerLines, topPoint);
+                    Curve rightLine = null;
                     // The cast assumes every remaining edge is a straight line; arcs were filtered
                     // out above.
                     var unit = (topLine as Line).Direction.Normalize();
@@ -158,10 +158,10 @@ namespace LorneDex.Tools.ExternalCommands
                             // perpendicular to it.
                             if (topLine.Intersect(line) != SetComparisonResult.Disjoint)
                             {
-                                XYZ line1 = (line as Line).Direction.Normalize();
-                                if (Util.IsPerpendicular(unit, line1))
+                                XYZ direction = (line as Line).Direction.Normalize();
+                                if (Util.IsPerpendicular(unit, direction))
                                 {
-                                    rightilne = line;
+                                    rightLine = line;
                                     break;
                                 }
                             }
@@ -171,7 +171,7 @@ namespace LorneDex.Tools.ExternalCommands
                     // Collinear edges chained to the top and side edges are collected so each
                     // annotation spans the full length and not a single segment.
                     var sequenceLine1 = GetLastSequence(cornerLines, topLine);
-                    var sequenceLine2 = rightilne == null ? null : GetLastSequence(cornerLines, rightilne);
+                    var sequenceLine2 = rightLine == null ? null : GetLastSequence(cornerLines, rightLine);
 
                     using (Transaction txRun = new Transaction(doc))
                     {
@@ -180,12 +180,12 @@ namespace LorneDex.Tools.ExternalCommands
                         FailureHandler fail = new FailureHandler();
                         FailureHandlingOptions options = txRun.GetFailureHandlingOptions();
                         options.SetFailuresPreprocessor(fail);
-                        txRun.SetFailureHandlingOptions((options));
+                        txRun.SetFailureHandlingOptions(options);
                         txRun.Start("Edit beam");
                         View view = (View)doc.GetElement(bma.OwnerViewId);
                         var top = CreateDimension(doc, view, topLine, sequenceLine1.Last());
                         // With no side edge, only the top gets an annotation.
-                        var right = rightilne == null ? null : CreateDimension(doc, view, rightilne, sequenceLine2.Last());
+                        var right = rightLine == null ? null : CreateDimension(doc, view, rightLine, sequenceLine2.Last());
 
                         Group regionGroup = (Group)doc.GetElement(regions[0].GroupId);
                         // The type id is read first, because ungrouping deletes the group.
@@ -216,9 +216,9 @@ namespace LorneDex.Tools.ExternalCommands
         {
             var regionGroup = (Group)doc.Document.GetElement(filledRegion.GroupId);
             var regionIds = regionGroup.GetMemberIds().ToList();
-            var elementHasDimenstion = GetElementsWithDimension(doc);
+            var elementsWithDimension = GetElementsWithDimension(doc);
             //if any of the elements in the group has dimentions
-            if (regionIds.Any(ed => elementHasDimenstion.Contains(ed)))
+            if (regionIds.Any(ed => elementsWithDimension.Contains(ed)))
             {
                 return true;
             }
@@ -230,9 +230,9 @@ namespace LorneDex.Tools.ExternalCommands
         {
             var regionGroup = (Group)doc.Document.GetElement(filledRegion.GroupId);
             var regionIds = regionGroup.GetMemberIds().ToList();
-            var elementHasDimenstion = GetElementsWithDimension(doc);
+            var elementsWithDimension = GetElementsWithDimension(doc);
             //if any of the elements in the group has dimentions
-            ElementId dimId = regionIds.FirstOrDefault(ed => elementHasDimenstion.Contains(ed));
+            ElementId dimId = regionIds.FirstOrDefault(ed => elementsWithDimension.Contains(ed));
             if (dimId != null)
             {
                 // The unit is read from the dimension that references that helper line.
@@ -250,14 +250,14 @@ namespace LorneDex.Tools.ExternalCommands
         /// Of the edges touching the top point, picks the leftmost one when two collinear edges
         /// meet there at the same height.
         /// </summary>
-        private Curve GetDimensionOnX(List<Curve> cornerLines, XYZ maxPoint)
+        private Curve GetDimensionOnX(List<Curve> cornerLines, XYZ topPoint)
         {
             Curve line1 = null;
             Curve line2 = null;
             for (int i = 0; i < cornerLines.Count; i++)
             {
                 Curve curve = cornerLines[i];
-                var dist = Math.Round(curve.Distance(maxPoint), 9);
+                var dist = Math.Round(curve.Distance(topPoint), 9);
                 //set the line1 when dist is zero and is null
                 if (line1 == null && dist == 0)
                 {
@@ -307,12 +307,12 @@ namespace LorneDex.Tools.ExternalCommands
             itemsToDimen.Append(dimHelper.GeometryCurve.GetEndPointReference(0));
             itemsToDimen.Append(dimHelper.GeometryCurve.GetEndPointReference(1));
 
-            var dimensionType = GetDimenstionStyle(doc, UnitType);
+            var dimensionType = GetDimensionStyle(doc, UnitType);
             doc.Create.NewDimension(view, line, itemsToDimen, dimensionType);
             return dimHelper;
         }
 
-        private DimensionType GetDimenstionStyle(Document doc, UnitTypes unitType)
+        private DimensionType GetDimensionStyle(Document doc, UnitTypes unitType)
         {
             string dimensionName;
             var list1 = (from DimensionType el in new FilteredElementCollector(doc).OfClass(typeof(DimensionType)).Cast<DimensionType>() select el).ToList();
@@ -421,8 +421,8 @@ namespace LorneDex.Tools.ExternalCommands
             char[] delimiterChars = { ' ' };
             // The type name is split at the first space and the rest is parsed as an element id;
             // this throws when the name has no space or no number.
-            var s = filledType.Name.Split(delimiterChars, 2)[1];
-            return (FamilyInstance)doc.GetElement(new ElementId(int.Parse(s)));
+            var deviceId = filledType.Name.Split(delimiterChars, 2)[1];
+            return (FamilyInstance)doc.GetElement(new ElementId(int.Parse(deviceId)));
         }
 
         public List<Curve> GetLastSequence(List<Curve> cornerLines, Curve topLine)

@@ -114,7 +114,7 @@ namespace LorneDex.Tools.ExternalCommands
                     doc.Regenerate();
                     point = (familyInstance.Location as LocationPoint).Point;
 
-                    var selectedsize = SelectedSize.ScalePattern(RefHeight);
+                    var scaledSize = SelectedSize.ScalePattern(RefHeight);
 
                     
                     // "Full" and "Rectangle" use the full former; every other name uses the half
@@ -122,12 +122,12 @@ namespace LorneDex.Tools.ExternalCommands
                     if (SelectedPattern.Name == "Full" || SelectedPattern.Name == "Rectangle")
                     {
                         FullPatternFormer basePattern = new FullPatternFormer() { ActiveUIDocument = uiDoc, TagBeams = TagBeams };
-                        basePattern.CreateBeamPatterns(point, selectedsize, familyInstance.Id.IntegerValue, RotationAngle);
+                        basePattern.CreateBeamPatterns(point, scaledSize, familyInstance.Id.IntegerValue, RotationAngle);
                     }
                     else
                     {
                         HalfPatternFormer basePattern = new HalfPatternFormer() { ActiveUIDocument = uiDoc, CenterPoint = point, TagBeams = TagBeams };
-                        basePattern.CreateBeamPatterns(selectedsize, familyInstance.Id.IntegerValue, RotationAngle);
+                        basePattern.CreateBeamPatterns(scaledSize, familyInstance.Id.IntegerValue, RotationAngle);
                     }
 
                     trans.Commit();

@@ -80,14 +80,14 @@ namespace LorneDex.Tools.ExternalCommands
                         }
                         // This is the device instance looked up by BmaId; its location becomes the
                         // placement point for the replacement.
-                        var filledRegion = doc.GetElement(new ElementId(patternInfo.BmaId));
+                        var device = doc.GetElement(new ElementId(patternInfo.BmaId));
 
-                        XYZ pointGeltons = ((LocationPoint)filledRegion.Location).Point;
-                        CreateDimensionEvent ce = new CreateDimensionEvent(doc);
-                        ce.WholeModel = true;
+                        XYZ devicePoint = ((LocationPoint)device.Location).Point;
+                        CreateDimensionEvent dimensionEvent = new CreateDimensionEvent(doc);
+                        dimensionEvent.WholeModel = true;
                         // Read from the old region before it is deleted. When null, no dimensions
                         // are created for the replacement.
-                        var unitType = ce.GetUnitType(uiDoc, patternInfo.Region);
+                        var unitType = dimensionEvent.GetUnitType(uiDoc, patternInfo.Region);
 
                         //To get numbers of beam dimensions visible on family instance
                         ToggleBeamEvent toggleBeamEvent = new ToggleBeamEvent();
@@ -97,7 +97,7 @@ namespace LorneDex.Tools.ExternalCommands
                         var beams = toggleBeamEvent.GetToggledBeam(doc, filledRegions, patternInfo.BmaId);
 
 
-                        RemoveExisting(doc, filledRegions, filledRegion.Id.IntegerValue);
+                        RemoveExisting(doc, filledRegions, device.Id.IntegerValue);
 
                         CreateEvent create = new CreateEvent();
                         create.SelectedPattern = this.SelectedPattern;
@@ -105,15 +105,15 @@ namespace LorneDex.Tools.ExternalCommands
                         create.RefHeight = this.RefHeight;
                         create.RotationAngle = this.RotationAngle;
 
-                        var familyInstance = create.Execute(uiDoc, pointGeltons);
+                        var familyInstance = create.Execute(uiDoc, devicePoint);
 
                         // Collected again so the new instance's regions are included.
                         filledRegions = PatternInfo.CollectRegions(doc);
 
                         if (unitType != null)
                         {
-                            ce.UnitType = unitType.Value;
-                            ce.Execute(uiDoc, new List<FamilyInstance> { familyInstance }, filledRegions);
+                            dimensionEvent.UnitType = unitType.Value;
+                            dimensionEvent.Execute(uiDoc, new List<FamilyInstance> { familyInstance }, filledRegions);
                         }
 
                         // Any region of the new instance whose number was toggled on the old one

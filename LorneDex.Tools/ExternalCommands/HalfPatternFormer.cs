@@ -34,7 +34,7 @@ namespace LorneDex.Tools.ExternalCommands
                 .OrderBy(b => b.Order)
                 .ToList();
 
-            //Caclulate the distance of coverage
+            //Calculate the distance of coverage
             radialExtentForBeam = Math.Ceiling(
                 Math.Sqrt(
                     (sizeInfo.CoverageX) * (sizeInfo.CoverageX) +
@@ -229,7 +229,7 @@ namespace LorneDex.Tools.ExternalCommands
             // result.
             if (beams.Count > 0)
             {
-                List<DetailCurve> middlePoints = new List<DetailCurve>();
+                List<DetailCurve> middleCurves = new List<DetailCurve>();
                 List<Line> coverPoints = new List<Line>();
                 List<DetailCurve> curveList = new List<DetailCurve>();
 
@@ -249,7 +249,7 @@ namespace LorneDex.Tools.ExternalCommands
 
                 //Create middle circle
                 DetailCurve middleArc = document.Create.NewDetailCurve(activeView, arcCurve);
-                middlePoints.Add(middleArc);
+                middleCurves.Add(middleArc);
 
                 //Create Coverage points
                 foreach (XYZ p in circlePoints)
@@ -261,13 +261,13 @@ namespace LorneDex.Tools.ExternalCommands
                 }
 
                 FilledRegionHandler middlePattern = CreateRegionWithArc(
-                    middlePoints,
+                    middleCurves,
                     centerPattern.Curves,
                     curveList,
                     beams,
                     elementId);
 
-                middlePattern.MiddleCurves = middlePoints;
+                middlePattern.MiddleCurves = middleCurves;
                 // The rays are removed here, but the arc is kept in MiddleCurves because the outer
                 // sectors still use it as their inner edge.
                 ClearCurves(document, curveList);
@@ -440,8 +440,8 @@ namespace LorneDex.Tools.ExternalCommands
                 {
                     XYZ pointA;
                     XYZ pointB;
-                    Curve cYi;
-                    Curve cYii;
+                    Curve firstRay;
+                    Curve secondRay;
                     //RectX1 is left side, RectX2 is right side            
                     if (beams[i].Index == 1)
                     {
@@ -449,27 +449,27 @@ namespace LorneDex.Tools.ExternalCommands
                         // left to right, so both loops keep the same winding.
                         pointA = offsetPoint.Add(new XYZ(beams[i].RectX2, 0, 0));  //Right side
                         pointB = offsetPoint.Add(new XYZ(beams[i].RectX1, 0, 0));  //Left side
-                        cYi = circleCurves[i].GeometryCurve;
-                        cYii = circleCurves[i + 1].GeometryCurve;
+                        firstRay = circleCurves[i].GeometryCurve;
+                        secondRay = circleCurves[i + 1].GeometryCurve;
                     }
                     else
                     {
                         pointA = offsetPoint.Add(new XYZ(beams[i].RectX1, 0, 0));//Left side                        
                         pointB = offsetPoint.Add(new XYZ(beams[i].RectX2, 0, 0));//Right side
-                        cYi = circleCurves[i + 1].GeometryCurve;
-                        cYii = circleCurves[i].GeometryCurve;
+                        firstRay = circleCurves[i + 1].GeometryCurve;
+                        secondRay = circleCurves[i].GeometryCurve;
                     }
 
-                    var intersection1 = GetIntersectionPoint(rectangleCurves, cYi);
-                    var intersection2 = GetIntersectionPoint(rectangleCurves, cYii);
+                    var intersection1 = GetIntersectionPoint(rectangleCurves, firstRay);
+                    var intersection2 = GetIntersectionPoint(rectangleCurves, secondRay);
 
                     //Find the intersect point
                     IntersectionResultArray results;
                     List<CurveLoop> regionLoop = new List<CurveLoop>();
                     CurveLoop loop = new CurveLoop();
                     SetComparisonResult result = intersection1.Item2.Intersect(intersection2.Item2, out results);
-                    var ime1 = GetIntersectionPoint(middleCurves, cYi);
-                    var ime2 = GetIntersectionPoint(middleCurves, cYii);
+                    var middleIntersection1 = GetIntersectionPoint(middleCurves, firstRay);
+                    var middleIntersection2 = GetIntersectionPoint(middleCurves, secondRay);
 
                     if (result == SetComparisonResult.Overlap)
                     {
@@ -483,17 +483,17 @@ namespace LorneDex.Tools.ExternalCommands
 
                         Line thirdLine = Line.CreateBound(
                             intersection2.Item1,
-                            ime2.Item1);
+                            middleIntersection2.Item1);
 
-                        var mid = 0.5 * (ime2.Item1 + ime1.Item1);
-                        mid = ime2.Item2.Project(mid).XYZPoint;
+                        var mid = 0.5 * (middleIntersection2.Item1 + middleIntersection1.Item1);
+                        mid = middleIntersection2.Item2.Project(mid).XYZPoint;
                         Arc lastArc = Arc.Create(
-                            ime2.Item1,
-                            ime1.Item1,
+                            middleIntersection2.Item1,
+                            middleIntersection1.Item1,
                             mid);
 
                         Line fifthLine = Line.CreateBound(
-                            ime1.Item1,
+                            middleIntersection1.Item1,
                             pointA);
 
                         loop.Append(firstLine);

@@ -27,8 +27,8 @@ namespace LorneDex.Tools.ExternalCommands
                 {
                     var type = (FilledRegionType)doc.GetElement(region.GetTypeId());
                     char[] delimiterChars = { ' ' };
-                    var s = type.Name.Split(delimiterChars, 2)[1];
-                    var bma = (FamilyInstance)doc.GetElement(new ElementId(int.Parse(s)));
+                    var deviceId = type.Name.Split(delimiterChars, 2)[1];
+                    var bma = (FamilyInstance)doc.GetElement(new ElementId(int.Parse(deviceId)));
                     // Only items of the family "BMA360" are kept.
                     if (bma.Symbol.FamilyName == "BMA360")
                     {

@@ -60,17 +60,17 @@ namespace LorneDex.Tools.ExternalCommands
 
                             t.Start("Remove");
 
-                            //Retrive all elements
-                            List<ElementId> ele = ((Group)doc.GetElement(regions[0].GroupId)).UngroupMembers().ToList();
+                            //Retrieve all elements
+                            List<ElementId> members = ((Group)doc.GetElement(regions[0].GroupId)).UngroupMembers().ToList();
 
                             //Exclude the elements to be removed
-                            ele = ele.Where(el => !elementFound.Contains(el)).ToList();
+                            members = members.Where(el => !elementFound.Contains(el)).ToList();
 
                             //Complete remove the Element
                             doc.Delete(elementFound);
 
                             //Create the Group again
-                            doc.Create.NewGroup(ele);
+                            doc.Create.NewGroup(members);
                             t.Commit();
                         }
                     }
@@ -97,8 +97,8 @@ namespace LorneDex.Tools.ExternalCommands
         {
             List<ElementId> groupIds = ((Group)doc.Document.GetElement(filledRegion.GroupId)).GetMemberIds().ToList();
 
-            List<ElementId> elementHasDimenstion = GetElementsWithDimension(doc);
-            return groupIds.Where(ed => elementHasDimenstion.Contains(ed)).ToList();
+            List<ElementId> elementsWithDimension = GetElementsWithDimension(doc);
+            return groupIds.Where(ed => elementsWithDimension.Contains(ed)).ToList();
         }
     }
 }

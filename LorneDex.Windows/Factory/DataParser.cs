@@ -13,7 +13,7 @@ namespace LorneDex.Windows.Factory
     {
         private DataTable _table;
         private string _fileName;
-        private static char[] _tabs = new char[] {','};
+        private static char[] _separators = new char[] {','};
         private static char[] _quotes = new char[] {'"'};
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace LorneDex.Windows.Factory
                         }
                         // Splits on every comma, then strips quotes from each field's ends. A
                         // comma inside quotes still splits the field.
-                        string[] data = line.Split(_tabs).Select(s => s.Trim(_quotes)).ToArray();
+                        string[] data = line.Split(_separators).Select(s => s.Trim(_quotes)).ToArray();
                         // The first line after StartLine becomes the header. Duplicate header
                         // names throw when the column is added.
                         if (this._table == null)
