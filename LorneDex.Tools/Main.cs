@@ -30,7 +30,6 @@ namespace LorneDex.Tools
         {
             // Stored statically so other code can read the add-in name after startup.
             PluginName = application.ActiveAddInId.GetAddInName();
-            const string tabName = _lorneDexTab;
 
             // Must run before any code that uses the listed libraries, since they are loaded from
             // the add-in's own folder.
@@ -48,10 +47,10 @@ namespace LorneDex.Tools
             externalCommand.Execute(runApp);
 
             // Create a custom ribbon tab
-            RibbonBuilder.AddRibbonTab(application, tabName);
+            RibbonBuilder.AddRibbonTab(application, _lorneDexTab);
 
             // Add a new ribbon panel
-            var beamControlPanel = RibbonBuilder.AddRibbonPanel(application, tabName, "LorneDex", true);
+            var beamControlPanel = RibbonBuilder.AddRibbonPanel(application, _lorneDexTab, "LorneDex", true);
 
             // Every button points at this assembly, so the command types below must live in it.
             string path = Assembly.GetExecutingAssembly().Location;

@@ -35,8 +35,8 @@ namespace LorneDex.Tools.ExternalCommands
         {
             // Takes the first graphics style whose name matches exactly; returns null when the
             // document has none.
-            var list1 = (from GraphicsStyle el in new FilteredElementCollector(doc).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>() select el).ToList();
-            foreach(var item in list1)
+            var styles = new FilteredElementCollector(doc).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>().ToList();
+            foreach(var item in styles)
             {
                 if (item.Name == "<Invisible lines>")
                 {
@@ -315,7 +315,7 @@ namespace LorneDex.Tools.ExternalCommands
         private DimensionType GetDimensionStyle(Document doc, UnitTypes unitType)
         {
             string dimensionName;
-            var list1 = (from DimensionType el in new FilteredElementCollector(doc).OfClass(typeof(DimensionType)).Cast<DimensionType>() select el).ToList();
+            var dimensionTypes = new FilteredElementCollector(doc).OfClass(typeof(DimensionType)).Cast<DimensionType>().ToList();
             if (unitType == UnitTypes.Feet)
             {
                 dimensionName = FeetAnnotation;
@@ -324,12 +324,12 @@ namespace LorneDex.Tools.ExternalCommands
             {
                 dimensionName = MeterAnnotation;
             }
-            var dimensionType = list1.FirstOrDefault(dt => dt.Name == dimensionName);
+            var dimensionType = dimensionTypes.FirstOrDefault(dt => dt.Name == dimensionName);
             // A missing style is made by duplicating the first linear type that has parameters;
             // this throws if the document has none.
             if (dimensionType == null)
             {
-                var bottomDim = list1.Where(dt => dt.StyleType == DimensionStyleType.Linear && dt.ParametersMap.Size > 0).FirstOrDefault();
+                var bottomDim = dimensionTypes.Where(dt => dt.StyleType == DimensionStyleType.Linear && dt.ParametersMap.Size > 0).FirstOrDefault();
                 dimensionType = (DimensionType)bottomDim.Duplicate(dimensionName);
                 FormatOptions fOptions = new FormatOptions();
                 // UseDefault has to be false, or the unit and symbol set below would be ignored.

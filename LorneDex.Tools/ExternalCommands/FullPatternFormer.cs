@@ -28,7 +28,6 @@ namespace LorneDex.Tools.ExternalCommands
             // coverage rectangle and meets its boundary.
             double radius = Math.Ceiling(Math.Sqrt(sizeInfo.CoverageX * sizeInfo.CoverageX + sizeInfo.CoverageY * sizeInfo.CoverageY));
             RectangleProfile rectangleProfile = RectangleProfile.CreateProfileForFullPattern(doc, view, centerPoint, sizeInfo);
-            List<Line> circleLines = new List<Line>();
             List<DetailCurve> circleDetailCurves = new List<DetailCurve>();
             var circlePoints = GetCirclePoints(centerPoint, radius, beams);
             foreach (var point in circlePoints)
@@ -38,7 +37,6 @@ namespace LorneDex.Tools.ExternalCommands
                 var line = Line.CreateBound(new XYZ(centerPoint.X, centerPoint.Y, 0), point);
                 var curve = doc.Create.NewDetailCurve(view, line);
                 circleDetailCurves.Add(curve);
-                circleLines.Add(line);
             }
 
             FilledRegionHandler filledRegionHandler = CreateByDetailCurve(centerPoint, rectangleProfile.Curves, circleDetailCurves, beams, elementId);

@@ -20,9 +20,7 @@ namespace LorneDex.Tools.ExternalCommands
             PatternProfile patternProfile;
             XYZ offsetPoint;
             RectangleProfile rectProfile;
-            List<Line> coveragePoints;
             List<DetailCurve> detailCurves;
-            coveragePoints = new List<Line>();
             detailCurves = new List<DetailCurve>();
             document = ActiveUIDocument.Document;
             activeView = ActiveUIDocument.ActiveGraphicalView;
@@ -84,7 +82,6 @@ namespace LorneDex.Tools.ExternalCommands
                 Line line = Line.CreateBound(new XYZ(CenterPoint.X, CenterPoint.Y, 0), p);
                 DetailCurve detailCurve = document.Create.NewDetailCurve(activeView, line);
                 detailCurves.Add(detailCurve);
-                coveragePoints.Add(line);
             }
 
             FilledRegionHandler patternBeam;
@@ -230,7 +227,6 @@ namespace LorneDex.Tools.ExternalCommands
             if (beams.Count > 0)
             {
                 List<DetailCurve> middleCurves = new List<DetailCurve>();
-                List<Line> coverPoints = new List<Line>();
                 List<DetailCurve> curveList = new List<DetailCurve>();
 
                 //Create an arc with the radius of the first beam
@@ -257,7 +253,6 @@ namespace LorneDex.Tools.ExternalCommands
                     Line line = Line.CreateBound(new XYZ(CenterPoint.X, CenterPoint.Y, 0), p);
                     DetailCurve detailCurve = document.Create.NewDetailCurve(activeView, line);
                     curveList.Add(detailCurve);
-                    coverPoints.Add(line);
                 }
 
                 FilledRegionHandler middlePattern = CreateRegionWithArc(

@@ -71,8 +71,7 @@ namespace LorneDex.Tools.ExternalCommands
             {
                 return value;
             }
-            double scaledValue = value * scaler;
-            return scaledValue;
+            return value * scaler;
         }
     }
 }

@@ -25,8 +25,7 @@ namespace LorneDex.Tools.Helpers
         {
             var p = 0.5 * (ps + pe);
             var v = ps - pe;
-            var r = radius;
-            var m = p + Transform.CreateRotation(XYZ.BasisZ, Math.PI / 2).OfVector(v.Normalize().Multiply(r));
+            var m = p + Transform.CreateRotation(XYZ.BasisZ, Math.PI / 2).OfVector(v.Normalize().Multiply(radius));
             return Arc.Create(ps, pe, m);
         }
 

@@ -23,45 +23,43 @@ namespace LorneDex.Windows.Decorator
         /// </summary>
         public void SetColor()
         {
-            Models.BeamConfig beam = _beam;
-
             switch(_beam.Index)
             {
                 case 1:
-                    beam.Color = Color.FromRgb(0, 191, 255);
+                    _beam.Color = Color.FromRgb(0, 191, 255);
                     break;
                 case 2:
-                    beam.Color = Color.FromRgb(0, 128, 0);
+                    _beam.Color = Color.FromRgb(0, 128, 0);
                     break;
                 case 3:
-                    beam.Color = Color.FromRgb(154, 205, 50);
+                    _beam.Color = Color.FromRgb(154, 205, 50);
                     break;
                 case 4:
-                    beam.Color = Color.FromRgb(255, 140, 0);
+                    _beam.Color = Color.FromRgb(255, 140, 0);
                     break;
                 case 5:
-                    beam.Color = Color.FromRgb(30, 144, 255);
+                    _beam.Color = Color.FromRgb(30, 144, 255);
                     break;
                 case 6:
-                    beam.Color = Color.FromRgb(255, 127, 80);
+                    _beam.Color = Color.FromRgb(255, 127, 80);
                     break;
                 case 7:
-                    beam.Color = Color.FromRgb(32, 178, 170);
+                    _beam.Color = Color.FromRgb(32, 178, 170);
                     break;
                 case 8:
-                    beam.Color = Color.FromRgb(0, 128, 0);
+                    _beam.Color = Color.FromRgb(0, 128, 0);
                     break;
                 case 9:
-                    beam.Color = Color.FromRgb(147, 112, 129);
+                    _beam.Color = Color.FromRgb(147, 112, 129);
                     break;
                 case 10:
-                    beam.Color = Color.FromRgb(165, 42, 42);
+                    _beam.Color = Color.FromRgb(165, 42, 42);
                     break;
                 case 11:
-                    beam.Color = Color.FromRgb(220, 20, 60);
+                    _beam.Color = Color.FromRgb(220, 20, 60);
                     break;
                 case 12:
-                    beam.Color = Color.FromRgb(210, 180, 140);
+                    _beam.Color = Color.FromRgb(210, 180, 140);
                     break;
                 default:
                     break;

@@ -12,7 +12,7 @@ namespace LorneDex.Windows.UI
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			if (value is UnitTypes && (UnitTypes)value == UnitTypes.Meter)
+			if (value is UnitTypes.Meter)
 			{
 				return "Height (m)";
 			}

@@ -130,14 +130,14 @@ namespace LorneDex.Windows.ViewModels
 		{
 			get
 			{
-                return new Common.ViewModels.RelayCommand(new Action(this.OnCreateCommand));
+                return new Common.ViewModels.RelayCommand(this.OnCreateCommand);
 			}
 		}
 		public Common.ViewModels.RelayCommand ToggleCommand
 		{
 			get
 			{
-                return new Common.ViewModels.RelayCommand(new Action(this.OnToggleCommand));
+                return new Common.ViewModels.RelayCommand(this.OnToggleCommand);
 			}
 		}
 		private void OnCreateCommand()

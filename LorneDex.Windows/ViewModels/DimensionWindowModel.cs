@@ -76,7 +76,7 @@ namespace LorneDex.Windows.ViewModels
 		{
 			get
 			{
-                return new Common.ViewModels.RelayCommand(new System.Action(this.OnCreateCommand));
+                return new Common.ViewModels.RelayCommand(this.OnCreateCommand);
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace LorneDex.Windows.ViewModels
 		{
 			get
 			{
-                return new Common.ViewModels.RelayCommand(new System.Action(this.OnRemoveCommand));
+                return new Common.ViewModels.RelayCommand(this.OnRemoveCommand);
 			}
 		}
 		private void OnCreateCommand()

@@ -54,7 +54,7 @@ namespace LorneDex.Windows.ViewModels
 		{
 			get
 			{
-				return new Common.ViewModels.RelayCommand(new Action(OnEditCommand));
+				return new Common.ViewModels.RelayCommand(OnEditCommand);
 			}
 		}
 
