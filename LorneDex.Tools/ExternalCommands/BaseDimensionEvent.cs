@@ -29,7 +29,7 @@ namespace LorneDex.Tools.ExternalCommands
 
             // Family names must match exactly, with case.
             return collector.ToElements().Cast<FamilyInstance>()
-                .Where(fi => fi.Symbol.FamilyName == "BMA360").ToList();
+                .Where(fi => fi.Symbol.FamilyName == FamilyLoader.DeviceFamilyName).ToList();
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace LorneDex.Tools.ExternalCommands
                     var deviceId = type.Name.Split(delimiterChars, 2)[1];
                     var bma = (FamilyInstance)doc.GetElement(new ElementId(int.Parse(deviceId)));
                     // Only items of the family "BMA360" are kept.
-                    if (bma.Symbol.FamilyName == "BMA360")
+                    if (bma.Symbol.FamilyName == FamilyLoader.DeviceFamilyName)
                     {
                         PatternInfo patternInfo = new PatternInfo();
                         patternInfo.Region = region;
