@@ -217,7 +217,7 @@ namespace LorneDex.Tools.ExternalCommands
             var regionGroup = (Group)doc.Document.GetElement(filledRegion.GroupId);
             var regionIds = regionGroup.GetMemberIds().ToList();
             var elementsWithDimension = GetElementsWithDimension(doc);
-            //if any of the elements in the group has dimentions
+            //if any of the elements in the group has dimensions
             if (regionIds.Any(ed => elementsWithDimension.Contains(ed)))
             {
                 return true;
@@ -231,7 +231,7 @@ namespace LorneDex.Tools.ExternalCommands
             var regionGroup = (Group)doc.Document.GetElement(filledRegion.GroupId);
             var regionIds = regionGroup.GetMemberIds().ToList();
             var elementsWithDimension = GetElementsWithDimension(doc);
-            //if any of the elements in the group has dimentions
+            //if any of the elements in the group has dimensions
             ElementId dimId = regionIds.FirstOrDefault(ed => elementsWithDimension.Contains(ed));
             if (dimId != null)
             {
